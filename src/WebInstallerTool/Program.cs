@@ -175,8 +175,8 @@ namespace WebInstallerTool
                     Directory.CreateDirectory(tiInstallPath);
                 }
 
-                string logFile = tiInstallPath + "\\WebInstallerTool.log";
-                File.AppendAllText(logFile, DateTime.Now + Environment.NewLine + Text);
+                string logFile = Path.Combine(tiInstallPath, "WebInstallerTool.log");
+                File.AppendAllText(logFile, DateTime.Now + Environment.NewLine + Text + Environment.NewLine);
             }
             catch
             { }
