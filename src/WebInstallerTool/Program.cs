@@ -159,7 +159,7 @@ namespace WebInstallerTool
             {
                 if (newConfig != null)
                 {
-                    ((IDisposable)newConfig).Dispose();
+                    newConfig.Dispose();
                 }
             }
         }
